@@ -84,6 +84,7 @@ public class GameController : MonoBehaviour {
         Kills++;
         GlobalKills++;
         if (GlobalKills == 4) {
+            ShowSpecialReward();
         }
         UpdateKillsAndScoreTexts();
     }
@@ -341,6 +342,7 @@ public class GameController : MonoBehaviour {
 
 
     public void SpawnBlood(Vector3 posit) {
+        Instantiate(BloodPrefab, posit, Quaternion.identity);
     }
 
 }

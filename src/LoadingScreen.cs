@@ -36,11 +36,13 @@ public class LoadingScreen : MonoBehaviour
 
         // Subscribed only while enabled, so a disabled screen gets no load callbacks.
         CloudSession.AddOnLoadListener(OnAdsLoad);
+        CloudSession.AddOnBookLoadListener(OnLoad);
     }
 
     private void OnDisable()
     {
         CloudSession.RemoveOnLoadListener(OnAdsLoad);
+        CloudSession.RemoveOnBookLoadListener(OnLoad);
     }
 
     private void OnAdsLoad(bool ok)
