@@ -34,17 +34,17 @@ public abstract class GameTest
         PlayerPrefs.SetInt("endlessmode", endless ? 1 : 0);
         PlayerPrefs.SetString("selectedItem", item);
         EngineLoop.LoadScene("Game");
-        EngineLoop.Step();
+        EngineLoop.Run(2 / 60f);
     }
 
     protected static GameObject[] Named(string name) =>
         GameObject.FindGameObjectsWithTag("Bullet").Concat(GameObject.FindGameObjectsWithTag("Untagged"))
             .Where(g => g.name == name).ToArray();
 
-    /// <summary>The first bot, moved in front of the player at the given distance.</summary>
-    protected static GameObject BotAhead(float distance)
+    /// <summary>A bot, moved in front of the player at the given distance.</summary>
+    protected static GameObject BotAhead(float distance, int index = 0)
     {
-        var bot = Level.Bots[0];
+        var bot = Level.Bots[index];
         bot.transform.position = Game.player.position + Game.player.forward * distance;
         return bot;
     }

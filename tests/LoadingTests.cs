@@ -33,7 +33,7 @@ public class LoadingTests
         GameObject.Find("LoadingScreen").GetComponent<LoadingScreen>().Reward();
         Assert.Equal("Reward\n", GameObject.Find("CharText").GetComponent<Text>().text);
         GameObject.Find("LoadingScreen").GetComponent<LoadingScreen>().Restart();
-        EngineLoop.Step();
+        EngineLoop.Run(2 / 60f);
         Assert.Equal("Загрузка данных..\n", GameObject.Find("CharText").GetComponent<Text>().text);
     }
 

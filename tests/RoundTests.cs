@@ -193,9 +193,11 @@ public class RoundTests : GameTest
         StartRound(endless: true);
         Level.Bots[0].GetComponent<Player>().Kill();
         Assert.Equal(2, Level.Bots.Count);
+        Game.Wave = 8;
         Level.Bots[0].GetComponent<Player>().Kill();
         Assert.Equal(1 + 3, Level.Bots.Count);
-        Assert.Equal(1, Game.Wave);
+        Assert.All(Level.Bots.Skip(1), b => Assert.NotEqual(20, b.GetComponent<BotController>().a));
+        Assert.Equal(9, Game.Wave);
         Assert.False(Game.ScreenWin.activeSelf);
 
         EngineLoop.Run(181, 0.5f);
@@ -237,7 +239,7 @@ public class RoundTests : GameTest
         StartRound();
         Game.Score = 90;
         Game.Replay();
-        EngineLoop.Step();
+        EngineLoop.Run(2 / 60f);
         Assert.Equal(90, PlayerPrefs.GetFloat("%MONEY%"));
         Assert.Equal(90, Game.Score);
         Assert.Empty(AdManager.Instance.Shown.Skip(1));

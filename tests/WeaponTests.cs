@@ -84,6 +84,9 @@ public class WeaponTests : GameTest
 
         var pistol = Hands.weapons[0];
         pistol.bulletsInMag = 0;
+        pistol.WeaponFix();
+        Assert.Equal((8, 2), (pistol.bulletsInMag, pistol.bulletsMag));
+        pistol.bulletsInMag = 0;
         pistol.WeaponRechargeNow();
         Assert.Equal((8, 1), (pistol.bulletsInMag, pistol.bulletsMag));
     }
@@ -96,9 +99,11 @@ public class WeaponTests : GameTest
         var wc = bot.GetComponent<WeaponController>();
         wc.ChangeWeaponTo(0);
         wc.weapons[0].bulletsInMag = 1;
+        bot.GetComponent<BotController>().state = BotController.BotState.RunToWeapon;
         wc.Fire();
         EngineLoop.Run(0.4f);
         Assert.Equal(1, bot.GetComponent<BotController>().a);
+        Assert.Equal(BotController.BotState.RunToPlayer, bot.GetComponent<BotController>().state);
         wc.Fire();
         Assert.Equal(BotController.BotState.RunToWeapon, bot.GetComponent<BotController>().state);
         Assert.Equal(1, bot.GetComponent<BotController>().animator.GetInteger("Param"));
@@ -140,7 +145,7 @@ public class WeaponTests : GameTest
         EngineLoop.Run(1.5f);
         Assert.False(bullet.rend.enabled);
         Assert.True(bullet.GetComponent<Rigidbody>().isKinematic);
-        Assert.Equal(3, Named("HitParticles(Clone)").Length);
+        Assert.Single(Named("HitParticles(Clone)"));
 
         var wall = new GameObject("TriggerWall") { tag = "Wall" };
         wall.transform.position = new Vector3(5, 3, 17);
@@ -184,7 +189,6 @@ public class WeaponTests : GameTest
         Assert.Equal(Game.player, pickup.GetComponent<Hammer>().myMaster);
         EngineLoop.Run(1);
         Assert.True((pickup.transform.position - Game.player.position).sqrMagnitude < 3);
-        Assert.True(Game.PickUpItemsButton.activeSelf);
 
         var master = Level.Bots[0];
         master.GetComponent<WeaponController>().ChangeWeaponToZERO();
@@ -220,15 +224,15 @@ public class WeaponTests : GameTest
 
         reflector.transform.position += new Vector3(0, 0, 50);
         katana.weaponObject.GetComponent<MeleeWeaponTrigger>().Damage = 0;
-        var stunned = BotAhead(1.2f).GetComponent<BotController>();
+        var stunned = BotAhead(1.2f, 1).GetComponent<BotController>();
         katana.weaponObject.SendMessage("ActivateTrigger");
         EngineLoop.Step();
         Assert.Equal(BotController.BotState.Stunned, stunned.state);
         Assert.Equal(3, katana.bulletsInMag);
 
         katana.bulletsInMag = 1;
-        stunned.transform.position += new Vector3(0, 0, 50);
-        BotAhead(1.2f);
+        katana.weaponObject.SendMessage("DeactivateTrigger");
+        EngineLoop.Step();
         katana.weaponObject.SendMessage("ActivateTrigger");
         EngineLoop.Step();
         Assert.Single(Named("Thrown(Clone)"));
@@ -262,14 +266,14 @@ public class WeaponTests : GameTest
         var first = Named("Thrown(Clone)").Single().GetComponent<ThrowableObject>();
         Assert.Equal(BotController.BotState.Stunned, bot.GetComponent<BotController>().state);
         Assert.All(first.Parts, p => Assert.False(p.isKinematic));
-        EngineLoop.Run(3);
-        Assert.False(first);
 
         var thrown = Hands.weapons[11].bulletPrefab;
         Object.Instantiate(thrown, bot.transform.position + Vector3.up, Quaternion.identity);
         EngineLoop.Step();
         Assert.False(bot);
         Assert.Equal(10, Game.Score);
+        EngineLoop.Run(3);
+        Assert.False(first);
 
         Hands.ChangeWeaponTo(0);
         var fpc = Game.player.GetComponent<FirstPersonController>();

@@ -161,13 +161,16 @@ namespace UnityEngine
             return depth.x > 0 && depth.y > 0 && depth.z > 0;
         }
 
+        /// <summary>Reflects the velocity on the axis the body crossed into the wall most recently.</summary>
         static void Bounce(BoxCollider body, BoxCollider wall)
         {
             var rb = body.GetComponent<Rigidbody>();
             if (rb == null || rb.isKinematic || wall.GetComponent<Rigidbody>() != null || !Overlap(body, wall, out Vector3 d)) return;
-            if (d.x <= d.y && d.x <= d.z) rb.velocity.x = -rb.velocity.x;
-            else if (d.y <= d.z) rb.velocity.y = -rb.velocity.y;
-            else rb.velocity.z = -rb.velocity.z;
+            Vector3 v = rb.velocity;
+            float tx = d.x / Mathf.Abs(v.x), ty = d.y / Mathf.Abs(v.y), tz = d.z / Mathf.Abs(v.z);
+            if (tx <= ty && tx <= tz) rb.velocity.x = -v.x;
+            else if (ty <= tz) rb.velocity.y = -v.y;
+            else rb.velocity.z = -v.z;
         }
 
         static void Send(Collider to, string message, object arg)
