@@ -53,7 +53,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public Collider collider;
     }
 
     public static class Physics
@@ -100,7 +99,7 @@ namespace UnityEngine
                 if (t >= 0 && t < best)
                 {
                     best = t;
-                    hitInfo = new RaycastHit { point = origin + dir * t, collider = c };
+                    hitInfo = new RaycastHit { point = origin + dir * t };
                 }
             }
             return best < float.MaxValue;
