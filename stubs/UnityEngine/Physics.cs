@@ -114,7 +114,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Moves the non-kinematic bodies, then sends contact messages to colliders that start or stop
-        /// overlapping. A body that hits a solid collider bounces off along the shallowest axis.
+        /// overlapping. A body that hits a solid collider bounces off (see Bounce).
         /// </summary>
         internal static void Simulate(float dt)
         {
