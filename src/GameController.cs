@@ -111,7 +111,7 @@ public class GameController : MonoBehaviour {
     /// </summary>
     public void DelayedAds(float time) {
         delay = true;
-        delayTime = 1f;
+        delayTime = time;
     }
 
     public void CloseSuperRewardPanel() {
@@ -285,7 +285,7 @@ public class GameController : MonoBehaviour {
             items.Remove(weaponPoint);
         }
         if (items.Count > 0) {
-            for (int i = items.Count - 1; i > 0; i--) {
+            for (int i = items.Count - 1; i >= 0; i--) {
                 if (!items[i]) {
                     Debug.Log("<color=magenta>Here it is! That bastard!</color>");
                     items.RemoveAt(i);

@@ -47,11 +47,15 @@ public class LoadingScreen : MonoBehaviour
 
     private void OnAdsLoad(bool ok)
     {
-        // Success and failure both count as loaded, and the panel hides in either case.
+        // Success and failure both count as loaded. The panel hides here only if character data has
+        // already arrived.
         charText.text += ok ? "Загружены данные по Crosspromo и Youtube\n" : "Не загружены данные по Crosspromo и Youtube\n";
 
         adsLoaded = true;
-        loadingPanel.SetActive(false);
+        if (balanceLoaded)
+        {
+            loadingPanel.SetActive(false);
+        }
     }
 
     private void OnLoad(string id, bool succsess)

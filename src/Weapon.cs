@@ -79,7 +79,7 @@ public class Weapon : MonoBehaviour
             canFire = false;
             if (hasSound && soundFire != null)
             {
-                if (sound.clip.name != soundFire.name)
+                if (sound.clip == null || sound.clip.name != soundFire.name)
                 {
                     sound.clip = soundFire;
                 }
@@ -146,7 +146,7 @@ public class Weapon : MonoBehaviour
             else
             {
                 bulletsInMag++;
-                FireAction();
+                StartCoroutine("FireAction");
             }
         }
     }
@@ -192,7 +192,7 @@ public class Weapon : MonoBehaviour
             recharging = true;
             if (hasSound && soundRecharge != null)
             {
-                if (sound.clip.name != soundRecharge.name)
+                if (sound.clip == null || sound.clip.name != soundRecharge.name)
                 {
                     sound.clip = soundRecharge;
                 }

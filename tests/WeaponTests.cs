@@ -37,10 +37,12 @@ public class WeaponTests : GameTest
     {
         StartRound("Pistol");
         var pistol = Hands.weapons[0];
+        pistol.GetComponent<AudioSource>().clip = null;
         Hands.SetFire(true);
         EngineLoop.Run(0.1f);
         Assert.Single(Named("Bullet(Clone)"));
         Assert.Equal(1, pistol.GetComponent<AudioSource>().timesPlayed);
+        Assert.Equal(pistol.soundFire, pistol.GetComponent<AudioSource>().clip);
         EngineLoop.Run(0.3f);
         Assert.Equal(2, Named("Bullet(Clone)").Length);
         Assert.Equal(7, pistol.bulletsInMag);
