@@ -8,7 +8,7 @@ public class BotController : MonoBehaviour
 {
     public enum BotState { RunToPlayer, RunToWeapon, Stunned }
 
-    public int a;
+    public int weaponId;
     public BotState state;
     public bool isActive = true;
     public Animator animator;

@@ -222,7 +222,7 @@ public class LevelController : MonoBehaviour
 
     /// <summary>
     /// The bot prefab is chosen at random. Armed bots get a random spawnable weapon id. Unarmed
-    /// bots get 20 in BotController.a and no weapon.
+    /// bots get 20 in BotController.weaponId and no weapon.
     /// </summary>
     void SpawnNewBot(Vector3 posit, bool Armed) {
         GameObject newBot =
@@ -230,10 +230,10 @@ public class LevelController : MonoBehaviour
         if (Armed)
         {
             int rand = SpawnableWeapons[Random.Range(0, SpawnableWeapons.Count)];
-            newBot.GetComponent<BotController>().a = rand;
+            newBot.GetComponent<BotController>().weaponId = rand;
             newBot.GetComponent<WeaponController>().ChangeWeaponTo(rand);
         } else {
-            newBot.GetComponent<BotController>().a = 20;
+            newBot.GetComponent<BotController>().weaponId = 20;
             newBot.GetComponent<WeaponController>().ChangeWeaponToZERO();
         }
 

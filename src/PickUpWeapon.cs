@@ -86,7 +86,7 @@ public class PickUpWeapon : MonoBehaviour
                 wp.weapons[WeaponId].bulletsInMag = Ammo;
             }
             wp.weapons[WeaponId].canFire = true;
-            wp.GetComponent<BotController>().a = WeaponId;
+            wp.GetComponent<BotController>().weaponId = WeaponId;
             wp.GetComponent<BotController>().state = BotController.BotState.RunToPlayer;
             // Once taken, the spawn point is dropped and the same -1 is sent as on the player's
             // trigger exit.

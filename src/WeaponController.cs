@@ -120,8 +120,8 @@ using UnityEngine;
                     currentWeaponId = i;
                     if (isBot)
                     {
-                        // Bots record the new index in a.
-                        GetComponent<BotController>().a = i;
+                        // Bots record the new index in weaponId.
+                        GetComponent<BotController>().weaponId = i;
                 }
                 }
                 else

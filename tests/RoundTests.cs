@@ -87,7 +87,7 @@ public class RoundTests : GameTest
         EngineLoop.Step();
         Assert.Equal(0, bot.GetComponent<WeaponController>().currentWeaponId);
         Assert.Equal(3, Held(bot.GetComponent<WeaponController>()).bulletsInMag);
-        Assert.Equal(0, bot.GetComponent<BotController>().a);
+        Assert.Equal(0, bot.GetComponent<BotController>().weaponId);
         Assert.False(dropped);
     }
 
@@ -196,7 +196,7 @@ public class RoundTests : GameTest
         Game.Wave = 8;
         Level.Bots[0].GetComponent<Player>().Kill();
         Assert.Equal(1 + 3, Level.Bots.Count);
-        Assert.All(Level.Bots.Skip(1), b => Assert.NotEqual(20, b.GetComponent<BotController>().a));
+        Assert.All(Level.Bots.Skip(1), b => Assert.NotEqual(20, b.GetComponent<BotController>().weaponId));
         Assert.Equal(9, Game.Wave);
         Assert.False(Game.ScreenWin.activeSelf);
 

@@ -23,7 +23,7 @@ public class WeaponTests : GameTest
 
         var bot = Level.Bots[0].GetComponent<WeaponController>();
         bot.ChangeWeaponTo(bot.weapons[3]);
-        Assert.Equal(3, bot.GetComponent<BotController>().a);
+        Assert.Equal(3, bot.GetComponent<BotController>().weaponId);
 
         Hands.armRotator.rotation = Quaternion.Euler(10, 70, 0);
         EngineLoop.Step();
@@ -104,7 +104,7 @@ public class WeaponTests : GameTest
         bot.GetComponent<BotController>().state = BotController.BotState.RunToWeapon;
         wc.Fire();
         EngineLoop.Run(0.4f);
-        Assert.Equal(1, bot.GetComponent<BotController>().a);
+        Assert.Equal(1, bot.GetComponent<BotController>().weaponId);
         Assert.Equal(BotController.BotState.RunToPlayer, bot.GetComponent<BotController>().state);
         wc.Fire();
         Assert.Equal(BotController.BotState.RunToWeapon, bot.GetComponent<BotController>().state);
