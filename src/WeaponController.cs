@@ -76,9 +76,9 @@ using UnityEngine;
         {
             weapons[currentWeaponId].Fire();
         }
-        public void ArtTo(Vector3 _v)
+        public void AimArmAt(Vector3 target)
         {
-            arm.LookAt(_v);
+            arm.LookAt(target);
             float ax;
             ax = arm.rotation.eulerAngles.x;
             float ay = arm.rotation.eulerAngles.y;

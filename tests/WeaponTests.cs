@@ -28,7 +28,7 @@ public class WeaponTests : GameTest
         Hands.armRotator.rotation = Quaternion.Euler(10, 70, 0);
         EngineLoop.Step();
         Assert.Equal(Hands.armRotator.forward.ToString(), Hands.arm.forward.ToString());
-        Hands.ArtTo(Hands.arm.position + new Vector3(1, 1, 0));
+        Hands.AimArmAt(Hands.arm.position + new Vector3(1, 1, 0));
         Assert.Equal(new Vector3(0.71f, 0.71f, 0).ToString(), Hands.arm.forward.ToString());
     }
 
