@@ -41,7 +41,6 @@ public class GameController : MonoBehaviour {
 
     private bool delay;
     private float delayTime;
-    private int i;
 
     public GameObject PickUpItemsButton;
     public List<GameObject> items = new List<GameObject>();
@@ -127,7 +126,7 @@ public class GameController : MonoBehaviour {
     public void UpdateKillsAndScoreTexts() {
         ScoreText.text = Score.ToString();
         KillCounterText.text = Kills.ToString();
-        for (i = 0; i < LiveIcons.Length; i++) {
+        for (int i = 0; i < LiveIcons.Length; i++) {
             if (i < Lives) {
                 LiveIcons[i].SetActive(true);
             } else {

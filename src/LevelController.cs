@@ -285,14 +285,13 @@ public class LevelController : MonoBehaviour
 
     public void SpawnNewWeapon(int weaponID, int bulletsAmount, Vector3 posit, out GameObject newWeapon)
     {
-        GameObject newWeap =
+        newWeapon =
             Instantiate(WeaponSpawnPrefab, posit, Quaternion.identity);
-        WeaponSpawnPoints.Add(newWeap);
-        PickUpWeapon puw = newWeap.GetComponent<PickUpWeapon>();
+        WeaponSpawnPoints.Add(newWeapon);
+        PickUpWeapon puw = newWeapon.GetComponent<PickUpWeapon>();
         puw.SetWeapon(weaponID);
         puw.FullyLoaded = false;
         puw.Ammo = bulletsAmount;
-        newWeapon = newWeap;
     }
 
     /// <summary>

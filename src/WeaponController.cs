@@ -51,7 +51,7 @@ using UnityEngine;
 
         public void SetFire(bool on)
         {
-            isFire = (on);
+            isFire = on;
         }
 
         public void Throw()
@@ -79,8 +79,7 @@ using UnityEngine;
         public void AimArmAt(Vector3 target)
         {
             arm.LookAt(target);
-            float ax;
-            ax = arm.rotation.eulerAngles.x;
+            float ax = arm.rotation.eulerAngles.x;
             float ay = arm.rotation.eulerAngles.y;
             // Drops roll so the arm stays upright.
             arm.rotation = Quaternion.Euler(new Vector3(ax, ay, 0));
